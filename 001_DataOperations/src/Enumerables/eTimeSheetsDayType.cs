@@ -1,0 +1,12 @@
+namespace DataOperations.Enumerables
+{
+    /// <summary>
+    /// Kind of a timesheet day: attended, missed or off.
+    /// </summary>
+    public enum eTimeSheetsDayType
+    { 
+        Attendance,
+        Pass,
+        Weekend
+    }
+}
