@@ -1,5 +1,5 @@
 using System;
-using DataOperations.Tables.MyData;
+using static DataOperations.Tables.MyData;
 
 namespace DataOperations.Containers
 {

@@ -11,6 +11,8 @@ namespace DataOperations.Tables
         protected readonly FileInfo File;
         protected readonly string FileFullPath;
         protected const char StorageSeparator = '|';
+        // Dates are written and read in this one format, whatever the machine's culture.
+        protected const string DateFormat = "yyyy-MM-dd HH:mm:ss";
 
         public Ld(FileInfo file)
         {

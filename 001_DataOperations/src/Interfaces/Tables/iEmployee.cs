@@ -1,4 +1,4 @@
-using DataOperations.Tables.MyData;
+using static DataOperations.Tables.MyData;
 
 namespace DataOperations.Interfaces.Tables
 {

@@ -2,7 +2,7 @@ using System;
 using Logs;
 using DataOperations.Interfaces.Tables;
 using System.IO;
-using DataOperations.Tables.MyData;
+using static DataOperations.Tables.MyData;
 
 namespace DataOperations.Tables.Department
 {
