@@ -663,12 +663,11 @@ namespace DataOperations
                             {
                                 continue;
                             }
-                            // Keyed by the record's own calendar day, not by dayIterator. A punch
-                            // after midnight can therefore mark the next day as attended while
-                            // today stays without attendance.
-                            if (!emplAttendances.ContainsKey(record.Date.Day))
+                            // Keyed by dayIterator, the day whose window the punch falls in, so a
+                            // night shift's end punch after midnight counts for the shift's day.
+                            if (!emplAttendances.ContainsKey(dayIterator.Day))
                             {
-                                emplAttendances.Add(record.Date.Day, new TimeSheetsWorkDayContainer
+                                emplAttendances.Add(dayIterator.Day, new TimeSheetsWorkDayContainer
                                 {
                                     DayType = eTimeSheetsDayType.Attendance,
                                     WorkHours = 0
@@ -683,8 +682,8 @@ namespace DataOperations
                             var timeSheetsWorkDay = new TimeSheetsWorkDayContainer
                             {
                                 DayType = regularWorkday.IsWeekend
-                                    ? eTimeSheetsDayType.WeekendWithoutAttendance
-                                    : eTimeSheetsDayType.DayWithoutAttendance,
+                                    ? eTimeSheetsDayType.Weekend
+                                    : eTimeSheetsDayType.Pass,
                                 WorkHours = 0
                             };
                             emplAttendances.Add(dayIterator.Day, timeSheetsWorkDay);
@@ -792,11 +791,11 @@ namespace DataOperations
                             // The window is open at the start and closed at the end, so a punch
                             // exactly on a border belongs to the earlier day.
                             if (record.Date <= startBorder || record.Date > endBorder) continue;
-                            if (!emplAttendances.ContainsKey(record.Date.Day))
+                            if (!emplAttendances.ContainsKey(dayIterator.Day))
                             {
                                 // The first punch opens the day with arrival and departure both
                                 // set to it. Later punches widen the range.
-                                emplAttendances.Add(record.Date.Day, new TimeSheetsWorkDayContainer
+                                emplAttendances.Add(dayIterator.Day, new TimeSheetsWorkDayContainer
                                 {
                                     StartFact = record.Date,
                                     EndFact = record.Date
@@ -804,13 +803,13 @@ namespace DataOperations
                             }
                             else
                             {
-                                if (emplAttendances[record.Date.Day].StartFact > record.Date)
+                                if (emplAttendances[dayIterator.Day].StartFact > record.Date)
                                 {
-                                    emplAttendances[record.Date.Day].StartFact = record.Date;
+                                    emplAttendances[dayIterator.Day].StartFact = record.Date;
                                 }
-                                if (emplAttendances[record.Date.Day].EndFact < record.Date)
+                                if (emplAttendances[dayIterator.Day].EndFact < record.Date)
                                 {
-                                    emplAttendances[record.Date.Day].EndFact = record.Date;
+                                    emplAttendances[dayIterator.Day].EndFact = record.Date;
                                 }
                             }
                         }
@@ -941,9 +940,9 @@ namespace DataOperations
                             {
                                 continue;
                             }
-                            if (!emplAttendances.ContainsKey(record.Date.Day))
+                            if (!emplAttendances.ContainsKey(dayIterator.Day))
                             {
-                                emplAttendances.Add(record.Date.Day, new TimeSheetsWorkDayContainer
+                                emplAttendances.Add(dayIterator.Day, new TimeSheetsWorkDayContainer
                                 {
                                     StartFact = record.Date,
                                     EndFact = record.Date
@@ -951,13 +950,13 @@ namespace DataOperations
                             }
                             else
                             {
-                                if (emplAttendances[record.Date.Day].StartFact > record.Date)
+                                if (emplAttendances[dayIterator.Day].StartFact > record.Date)
                                 {
-                                    emplAttendances[record.Date.Day].StartFact = record.Date;
+                                    emplAttendances[dayIterator.Day].StartFact = record.Date;
                                 }
-                                if (emplAttendances[record.Date.Day].EndFact < record.Date)
+                                if (emplAttendances[dayIterator.Day].EndFact < record.Date)
                                 {
-                                    emplAttendances[record.Date.Day].EndFact = record.Date;
+                                    emplAttendances[dayIterator.Day].EndFact = record.Date;
                                 }
                             }
                         }

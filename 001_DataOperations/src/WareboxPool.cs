@@ -89,10 +89,14 @@ namespace DataOperations
                 // An out-of-range index throws here, so the method returns -1 and leaves the pool
                 // and the current index unchanged.
                 _storage.RemoveAt(index);
-                // Removing an entry shifts later entries down by one, and the stored current index
-                // is not adjusted for that shift.
+                // Removing an entry shifts later entries down by one, so the current index follows
+                // its source.
                 if (index != _currentConnection)
                 {
+                    if (index < _currentConnection)
+                    {
+                        _currentConnection--;
+                    }
                     return _storage.Count;
                 }
 
