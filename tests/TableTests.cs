@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using DataOperations.Containers;
 using Xunit;
 
@@ -100,6 +101,36 @@ namespace Tests
             Assert.Equal(new[] { "Старший мастер" }, Pool.GetAllRangs().Select(r => r.Name));
             Reconnect();
             Assert.Equal(new[] { "Старший мастер" }, Pool.GetAllRangs().Select(r => r.Name));
+        }
+
+        [Fact]
+        public void EditsAndDeletesKeepTheLinesAfterABlankOne()
+        {
+            Pool.SaveEmployee(new EmployeeContainer(0, "Анна", 11, 0, 0, 0));
+            var shedule = new SheduleContainer(0, "Личный", new DateTime(2026, 3, 2), false);
+            shedule.SheduleId = Pool.SaveShedule(shedule);
+            Pool.SaveWorkDay(new WorkDayContainer(0, shedule.SheduleId, new DateTime(2026, 3, 2, 8, 0, 0),
+                new DateTime(2026, 3, 2, 17, 0, 0), false, false));
+            Pool.SaveDepartment(new DepartmentContainer(0, "Склад"));
+            Pool.SaveRang(new RangContainer(0, "Мастер"));
+            var names = new[] { "employees", "shedules", "workdays", "departments", "rangs" };
+            foreach (var name in names) File.AppendAllText(TableFile(name), "\n9|9\n");
+
+            var boxes = Boxes.Answer(DialogResult.OK, () =>
+            {
+                Pool.SaveEmployee(new EmployeeContainer(1, "Анна Белова", 11, 0, 0, 0));
+                Pool.DeleteEmployee(1);
+                shedule.Name = "Общий";
+                Pool.SaveShedule(shedule);
+                Pool.DeleteWorkDayBySheduleId(shedule);
+                Pool.DeleteShedule(shedule);
+                Pool.EditDepartment(new DepartmentContainer(1, "Цех"));
+                Pool.DeleteDepartment(new DepartmentContainer(1, "Цех"));
+                Pool.EditRang(new RangContainer(1, "Инженер"));
+                Pool.DeleteRang(new RangContainer(1, "Инженер"));
+            });
+            Assert.Empty(boxes);
+            foreach (var name in names) Assert.Equal(new[] { "", "9|9" }, File.ReadAllLines(TableFile(name)));
         }
 
         [Fact]

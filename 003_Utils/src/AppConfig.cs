@@ -43,12 +43,14 @@ namespace Utils
                 else
                 {
 
-                    // Parts are not trimmed and empty entries are kept, so "a, b," yields "a", "
-                    // b" and "".
+                    // Parts are trimmed and empty ones skipped, so "a, b," yields "a" and "b".
                     string[] cnSplit = connectionString.Split(',');
                     foreach (string s in cnSplit)
                     {
-                        op.Add(s);
+                        if (!string.IsNullOrWhiteSpace(s))
+                        {
+                            op.Add(s.Trim());
+                        }
                     }
                 }
             }

@@ -79,14 +79,14 @@ namespace DataOperations.Tables.Department
         {
             try
             {
-                // The lines are read before the writer truncates the file.
+                // The lines are read before the writer truncates the file; a line whose id does not
+                // parse is written back as it is.
                 var lines = System.IO.File.ReadAllLines(FileFullPath);
                 using (var sw = new StreamWriter(FileFullPath, false))
                 {
                     foreach (var line in lines)
                     {
-                        var id = int.Parse(line.Split('|')[DepartmentIdIndex]);
-                        if (id == row.Id)
+                        if (int.TryParse(line.Split('|')[DepartmentIdIndex], out var id) && id == row.Id)
                         {
                             sw.WriteLine(row.Id + "|" + row.Name);
                         }
@@ -112,13 +112,12 @@ namespace DataOperations.Tables.Department
             try
             {
                 var lines = System.IO.File.ReadAllLines(FileFullPath);
-                // The file is truncated before parsing; a bad line cuts off the rest.
+                // A line whose id does not parse is kept, like any other id.
                 using (var sw = new StreamWriter(FileFullPath, false))
                 {
                     foreach (var line in lines)
                     {
-                        var i = int.Parse(line.Split('|')[DepartmentIdIndex]);
-                        if (i != id)
+                        if (!int.TryParse(line.Split('|')[DepartmentIdIndex], out var i) || i != id)
                         {
                             sw.WriteLine(line);
                         }

@@ -91,15 +91,15 @@ namespace DataOperations.Tables.Employee
         {
             try
             {
-                // All lines are read first because the writer below truncates the file.
+                // All lines are read first because the writer below truncates the file; a line whose
+                // id does not parse is written back as it is.
                 var lines = System.IO.File.ReadAllLines(FileFullPath);
                 using (var sw = new StreamWriter(FileFullPath, false))
                 {
                     foreach (var line in lines)
                     {
                         // Lines are split without Decode here, unlike Retrieve.
-                        var id = int.Parse(line.Split('|')[EmployeeIdIndex]);
-                        if (id == row.EmployeeId)
+                        if (int.TryParse(line.Split('|')[EmployeeIdIndex], out var id) && id == row.EmployeeId)
                         {                           
                             sw.WriteLine(row.EmployeeId + "|" + row.Name + "|" + row.UserId + "|" + row.SheduleId + "|" + row.DepartmentId + "|" + row.RangId);
                         }
@@ -126,13 +126,12 @@ namespace DataOperations.Tables.Employee
             try
             {
                 var lines = System.IO.File.ReadAllLines(FileFullPath);
-                // A parse error mid-loop leaves the file cut short, as it was already truncated.
+                // A line whose id does not parse is kept, like any other id.
                 using (var sw = new StreamWriter(FileFullPath, false))
                 {
                     foreach (var line in lines)
                     {
-                        var i = int.Parse(line.Split('|')[EmployeeIdIndex]);
-                        if (i != id)
+                        if (!int.TryParse(line.Split('|')[EmployeeIdIndex], out var i) || i != id)
                         {
                             sw.WriteLine(line);
                         }

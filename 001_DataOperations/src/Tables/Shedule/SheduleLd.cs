@@ -74,7 +74,8 @@ namespace DataOperations.Tables.Shedule
         }
 
         /// <summary>
-        /// Rewrites the whole file, replacing the line with the row's id.
+        /// Rewrites the whole file, replacing the line with the row's id; a line whose id does not
+        /// parse is written back as it is.
         /// </summary>
         public void Edit(SheduleRow row)
         {
@@ -85,8 +86,8 @@ namespace DataOperations.Tables.Shedule
                 {
                     foreach (var line in lines)
                     {
-                        var id = int.Parse(Decode(line).Split(StorageSeparator)[SheduleIdIndex]);
-                        sw.WriteLine(id == row.SheduleId ? Encode(ToLine(row)) : line);
+                        var parsed = int.TryParse(Decode(line).Split(StorageSeparator)[SheduleIdIndex], out var id);
+                        sw.WriteLine(parsed && id == row.SheduleId ? Encode(ToLine(row)) : line);
                     }
                 }
             }
@@ -105,7 +106,7 @@ namespace DataOperations.Tables.Shedule
                 {
                     foreach (var line in lines)
                     {
-                        if (int.Parse(Decode(line).Split(StorageSeparator)[SheduleIdIndex]) != id)
+                        if (!int.TryParse(Decode(line).Split(StorageSeparator)[SheduleIdIndex], out var i) || i != id)
                         {
                             sw.WriteLine(line);
                         }

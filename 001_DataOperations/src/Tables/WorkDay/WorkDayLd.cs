@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using Logs;
 using DataOperations.Interfaces.Tables;
 using System.IO;
@@ -77,7 +78,8 @@ namespace DataOperations.Tables.WorkDay
         }
 
         /// <summary>
-        /// Rewrites the file without the days of the given schedule; the others keep their order.
+        /// Rewrites the file without the days of the given schedule; the others, and lines with no
+        /// schedule id that parses, keep their order.
         /// </summary>
         public void DeleteBySheduleId(int id)
         {
@@ -88,7 +90,7 @@ namespace DataOperations.Tables.WorkDay
                 {
                     foreach (var line in lines)
                     {
-                        if (int.Parse(Decode(line).Split(StorageSeparator)[SheduleIdIndex]) != id)
+                        if (!int.TryParse(Decode(line).Split(StorageSeparator).ElementAtOrDefault(SheduleIdIndex), out var i) || i != id)
                         {
                             sw.WriteLine(line);
                         }
